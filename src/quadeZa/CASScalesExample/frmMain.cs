@@ -49,7 +49,7 @@ namespace CASScalesExample
                 GCHandle hData = GCHandle.Alloc(nData, GCHandleType.Pinned);
                 try
                 {
-                    int pData = hData.AddrOfPinnedObject().ToInt32();
+                    IntPtr pData = hData.AddrOfPinnedObject();
 
                     do
                     {
@@ -78,7 +78,7 @@ namespace CASScalesExample
 
         private void btnLP16Upload_Click(object sender, EventArgs e)
         {
-            scale = new Lib.Scale("10.10.4.22", 20304, Lib.Scale.ScaleModels.LP16English);
+            scale = new Lib.Scale(Properties.Settings.Default.LP16IP, 20304, Lib.Scale.ScaleModels.LP16English);
 
             int state = -1;
 
@@ -98,7 +98,7 @@ namespace CASScalesExample
 
         private void btnLP16Download_Click(object sender, EventArgs e)
         {
-            scale = new Lib.Scale("10.10.4.22", 20304, Lib.Scale.ScaleModels.LP16English);
+            scale = new Lib.Scale(Properties.Settings.Default.LP16IP, 20304, Lib.Scale.ScaleModels.LP16English);
 
             int state = -1;
 
@@ -126,7 +126,7 @@ namespace CASScalesExample
 
         private void btnLP16Delete_Click(object sender, EventArgs e)
         {
-            scale = new Lib.Scale("10.10.4.33", 20304, Lib.Scale.ScaleModels.CL5000);
+            scale = new Lib.Scale(Properties.Settings.Default.CL5000IP, 20304, Lib.Scale.ScaleModels.CL5000);
 
             int state = -1;
 

@@ -59,15 +59,15 @@ namespace CASScalesExample.Lib
 
         [DllImport("FileTransVB.dll", EntryPoint = "RecvPLUData")]
         public static extern int RecvPLUData(
-              int tPluData);
+              System.IntPtr tPluData);
 
         [DllImport("FileTransVB.dll", EntryPoint = "RecvVersionData")]
         public static extern int RecvVersionData(
-              int versionData);
+              System.IntPtr versionData);
 
         [DllImport("FileTransVB.dll", EntryPoint = "RecvMSGData")]
         public static extern int RecvMSGData(
-              int tMessageData);
+              System.IntPtr tMessageData);
 
         [DllImport("FileTransVB.dll", EntryPoint = "RecvNutrifactData")]
         public static extern int RecvNutrifactData(

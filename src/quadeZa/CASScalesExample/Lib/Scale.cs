@@ -84,14 +84,14 @@ namespace CASScalesExample.Lib
             return result;
         }
         
-        public int RecvPluData(int pluData)
+        public int RecvPluData(System.IntPtr pluData)
         {
             int result = CAS.RecvPLUData(pluData);
             
             return result;
         }
         
-        public int RecvMSGData(int messageData)
+        public int RecvMSGData(System.IntPtr messageData)
         {
             int result = CAS.RecvMSGData(messageData);
             
@@ -142,7 +142,7 @@ namespace CASScalesExample.Lib
             return result;
         }
 
-        public int RecvVersionData(int versionData)
+        public int RecvVersionData(System.IntPtr versionData)
         {
             int result = CAS.RecvVersionData(versionData);
 

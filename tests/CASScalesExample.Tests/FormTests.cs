@@ -115,5 +115,17 @@ namespace CASScalesExample.Tests
             Assert.Equal(new[] { "kept" }, list.Items.Cast<string>());
             Assert.False(UploadTimer.Enabled);
         }
+
+        [Fact]
+        public void SelectionChanged_WithNothingSelected_ShowsNothing()
+        {
+            // Windows' ListBox raises SelectedIndexChanged when Upload clears a list with a row selected.
+            var list = Find<ListBox>("lbData");
+
+            typeof(ListBox).GetMethod("OnSelectedIndexChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(list, new object[] { EventArgs.Empty });
+
+            Assert.Null(list.SelectedItem);
+        }
     }
 }

@@ -28,7 +28,10 @@ namespace CASScalesExample
 
         private void lbData_SelectedIndexChanged(object sender, EventArgs e)
         {
-            MessageBox.Show(this.lbData.SelectedItem.ToString());
+            if (this.lbData.SelectedItem != null)
+            {
+                MessageBox.Show(this.lbData.SelectedItem.ToString());
+            }
         }
 
         private void tmrUpload_Tick(object sender, EventArgs e)

@@ -22,7 +22,7 @@ namespace CASScalesExample
             return GetVarPtr;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
         }
 
@@ -199,7 +199,7 @@ namespace CASScalesExample
             this.Controls.Add(this.gbLP16);
             this.Name = "frmMain";
             this.Text = "Form1";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.frmMain_Load);
             this.gbLP16.ResumeLayout(false);
             this.ResumeLayout(false);
         }
